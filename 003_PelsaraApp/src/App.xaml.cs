@@ -147,6 +147,9 @@ namespace Pelsara.App
                     }
                 });
 
+                messenger.Register<ApplicationError>(this, (_, m) => dispatcher.BeginInvoke(() =>
+                    MessageBox.Show(m.Message, "pelsara App", MessageBoxButton.OK, MessageBoxImage.Error)));
+
                 Task.Run(() => _host.StartAsync());
 
 

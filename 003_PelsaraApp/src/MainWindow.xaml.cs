@@ -5,6 +5,8 @@ using CommunityToolkit.Mvvm.Messaging;
 using Garrodex.MVVM;
 using Pelsara.App.Messages;
 using Pelsara.App.ViewModels;
+using Pelsara.App.ViewModels.Pages.Apps;
+using Pelsara.App.Views.Pages.Apps;
 using JetBrains.Annotations;
 using Microsoft.Win32;
 using Wpf.Ui.Controls;
@@ -15,16 +17,20 @@ namespace Pelsara.App
     /// Interaction logic for MainWindow.xaml
     /// </summary>
     [UsedImplicitly]
-    public partial class MainWindow : IRecipient<InstallationModeMessage>
+    public partial class MainWindow : IRecipient<InstallationModeMessage>, IRecipient<GotoPathMessage>
     {
-        public MainWindow(IViewModelAccessor<MainViewModel> viewModelAccessor)
+        private readonly AppsViewModel _appsViewModel;
+
+        public MainWindow(IViewModelAccessor<MainViewModel> viewModelAccessor, AppsViewModel appsViewModel)
         {
             InitializeComponent();
+            _appsViewModel = appsViewModel;
 
             DataContext = viewModelAccessor.Current;
 
             // register for installation mode messages
             WeakReferenceMessenger.Default.Register<InstallationModeMessage>(this);
+            WeakReferenceMessenger.Default.Register<GotoPathMessage>(this);
 
             ApplyBackdropForCurrentSession();
             SystemEvents.SessionSwitch += OnSessionSwitch;
@@ -86,6 +92,15 @@ namespace Pelsara.App
             Dispatcher.Invoke(() =>
             {
                 _installationMode = message.ActiveInstallation;
+            });
+        }
+
+        public void Receive(GotoPathMessage message)
+        {
+            Dispatcher.Invoke(() =>
+            {
+                if (message.Path is ["apps", ..])
+                    RootFrame.Navigate(new AppsPage { DataContext = _appsViewModel });
             });
         }
     }

@@ -1,0 +1,10 @@
+namespace Pelsara.App.Messages;
+
+public enum ApplicationMessageType
+{
+    ApplicationShutdown,
+    ShowMainWindow,
+    StartupElevationRequired,
+    ActivateHotkeys,
+    DeactivateHotkeys
+}

@@ -1,0 +1,6 @@
+namespace Pelsara.App.Services;
+
+public interface ICatletReaderService
+{
+    Task RefreshCatlets(CancellationToken cancellationToken);
+}

@@ -1,0 +1,6 @@
+namespace Pelsara.App.Services;
+
+public interface IPelsaraConfigurationReaderService
+{
+    Task RefreshClients(CancellationToken cancellationToken);
+}

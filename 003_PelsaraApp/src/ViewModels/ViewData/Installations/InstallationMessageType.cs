@@ -1,0 +1,7 @@
+namespace Pelsara.App.ViewModels.ViewData.Installations;
+
+public enum InstallationMessageType
+{
+    Info,
+    Error
+}
