@@ -3,9 +3,11 @@ using CommunityToolkit.Mvvm.Messaging;
 using Garrodex.MVVM;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
-using Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Configuration;
 using Pelsara.App.Controllers;
+using Pelsara.App.IPC;
 using Pelsara.App.Services;
+using Pelsara.App.Services.BackgroundSync;
 using Pelsara.IdentityModel.Clients;
 using Serilog;
 using SimpleInjector;
@@ -30,6 +32,8 @@ public class Bootstrapper : IBootstrapper
 
         var container = new Container();
         container.Options.DefaultScopedLifestyle = new ThreadScopedLifestyle();
+        // windows and view models are created as they are asked for
+        container.Options.ResolveUnregisteredConcreteTypes = true;
 
         var host = Host.CreateDefaultBuilder(args)
             .UseSerilog()
@@ -37,9 +41,19 @@ public class Bootstrapper : IBootstrapper
             {
                 services.AddSingleton(container);
                 services.AddMemoryCache();
+                // a failing background service must not stop the host and the other services
+                services.Configure<HostOptions>(options =>
+                    options.BackgroundServiceExceptionBehavior = BackgroundServiceExceptionBehavior.Ignore);
                 services.AddSimpleInjector(container, options =>
                 {
+                    // ILogger<T>, and ILogger as a logger of its consumer's type
                     options.AddLogging();
+                    if (designMode)
+                        return;
+
+                    options.AddHostedService<PowerShellEventPipeServer>();
+                    options.AddHostedService<CatletsBackgroundWatcher>();
+                    options.AddHostedService<PelsaraClientsBackgroundWatcher>();
                 });
             })
             .Build()
@@ -47,14 +61,8 @@ public class Bootstrapper : IBootstrapper
 
         // one messenger: the windows use WeakReferenceMessenger.Default directly
         container.RegisterInstance<IMessenger>(WeakReferenceMessenger.Default);
-        container.RegisterConditional(typeof(Microsoft.Extensions.Logging.ILogger),
-            c => typeof(Logger<>).MakeGenericType(c.Consumer!.ImplementationType),
-            Lifestyle.Singleton, _ => true);
         container.RegisterSingleton(() => new ApplicationStateService(args));
 
-        container.Register<MainWindow>();
-        container.RegisterSingleton<ViewModels.MainViewModel>();
-        container.Register<ViewModels.Pages.Apps.AppsViewModel>();
         container.Register(typeof(IViewModelAccessor<>), typeof(ViewModelAccessor<>), Lifestyle.Singleton);
 
         container.RegisterSingleton<ISystemInfoService, SystemInfoService>();
@@ -62,6 +70,13 @@ public class Bootstrapper : IBootstrapper
         container.RegisterSingleton<IPowershellScriptHost, PowershellScriptHost>();
         container.RegisterSingleton<ClientEnvironment>();
         container.RegisterSingleton<DefaultEnvironment>(container.GetInstance<ClientEnvironment>);
+
+        // the local pelsara-zero service; --ZeroPipeName=NAME on the command line names another pipe
+        var zeroPipeName = host.Services.GetRequiredService<IConfiguration>()["ZeroPipeName"] ?? "pelsara-zero";
+        container.RegisterInstance<IInterProcessConnectionPool>(new NamedPipeConnectionPool(zeroPipeName));
+        container.RegisterSingleton<ICatletReaderService, CatletReaderService>();
+        container.RegisterSingleton<IPelsaraConfigurationReaderService, PelsaraConfigurationReaderService>();
+        container.RegisterSingleton<IPowerShellEventService, PowerShellEventService>();
 
         return host;
     }

@@ -1,0 +1,3 @@
+namespace Pelsara.App.Services.BackgroundSync;
+
+public record Catlet(string Id, string Name);

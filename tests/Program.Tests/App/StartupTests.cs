@@ -1,0 +1,57 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json;
+using System.Threading;
+using System.Threading.Channels;
+using System.Threading.Tasks;
+using CommunityToolkit.Mvvm.Messaging;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
+using Pelsara.App.Controllers;
+using Pelsara.App.Framework;
+using Pelsara.App.Messages;
+using Pelsara.App.Properties;
+using SimpleInjector;
+using Xunit;
+
+namespace Program.Tests.App;
+
+public class StartupTests
+{
+    [Fact]
+    public async Task The_host_starts_with_the_container_and_its_watchers_read_from_pelsara_zero()
+    {
+        using var zero = new ZeroServer();
+        var lists = Channel.CreateUnbounded<CatletsChangedMessage>();
+        WeakReferenceMessenger.Default.Register<CatletsChangedMessage>(lists, (_, m) => lists.Writer.TryWrite(m));
+
+        using var host = new Bootstrapper().Bootstrap(false, [$"--ZeroPipeName={zero.PipeName}", "--background"]);
+        var container = host.Services.GetRequiredService<Container>();
+        await host.StartAsync();
+        var catlets = await lists.Reader.ReadAsync().AsTask().WaitAsync(TimeSpan.FromSeconds(15));
+        await host.StopAsync();
+        WeakReferenceMessenger.Default.UnregisterAll(lists);
+
+        Assert.Single(catlets.Catlets);
+        Assert.Same(WeakReferenceMessenger.Default, container.GetInstance<IMessenger>());
+        Assert.True(container.GetInstance<ApplicationStateService>().BackgroundMode);
+        Assert.NotEmpty(Directory.EnumerateFiles(Bootstrapper.LogFolder, "pelsara-app-*.log"));
+    }
+
+    [Fact]
+    public void The_state_saved_for_an_elevated_restart_is_restored_once()
+    {
+        Settings.Default.AppState = Convert.ToBase64String(JsonSerializer.SerializeToUtf8Bytes(
+            new StartupAppState { BackgroundMode = true, PelsaraUpdateActivation = true }));
+        Settings.Default.Save();
+
+        var restored = new ApplicationStateService([]);
+        var next = new ApplicationStateService([]);
+
+        Assert.True(restored.BackgroundMode);
+        Assert.True(restored.PelsaraUpdateActivation);
+        Assert.False(next.BackgroundMode);
+        Assert.Equal("", Settings.Default.AppState);
+    }
+}
