@@ -9,7 +9,7 @@ namespace Pelsara.App.Controllers;
 /// </summary>
 public class ApplicationStateService
 {
-    public const string BackgroundFlag = "--background";
+    private const string BackgroundFlag = "--background";
 
     public ApplicationStateService(string[] args)
     {
@@ -27,7 +27,7 @@ public class ApplicationStateService
         Settings.Default.Save();
     }
 
-    public bool BackgroundMode { get; set; }
+    public bool BackgroundMode { get; }
 
     public bool PelsaraUpdateActivation { get; set; }
 }
