@@ -12,6 +12,7 @@ using Pelsara.App.Controllers;
 using Pelsara.App.Framework;
 using Pelsara.App.Messages;
 using Pelsara.App.Properties;
+using Pelsara.App.Services;
 using SimpleInjector;
 using Xunit;
 
@@ -37,6 +38,21 @@ public class StartupTests
         Assert.Same(WeakReferenceMessenger.Default, container.GetInstance<IMessenger>());
         Assert.True(container.GetInstance<ApplicationStateService>().BackgroundMode);
         Assert.NotEmpty(Directory.EnumerateFiles(Bootstrapper.LogFolder, "pelsara-app-*.log"));
+    }
+
+    [Fact]
+    public async Task A_failing_clients_watcher_does_not_stop_the_host()
+    {
+        using var host = new Bootstrapper().Bootstrap(false, ["--ZeroPipeName=zero-test-nobody-listens"]);
+        var clientsWatcher = host.Services.GetServices<IHostedService>().OfType<PelsaraClientsBackgroundWatcher>().Single();
+
+        await host.StartAsync();
+        await clientsWatcher.ExecuteTask!.ContinueWith(_ => { }).WaitAsync(TimeSpan.FromSeconds(15));
+        await Task.Delay(500);
+
+        Assert.True(clientsWatcher.ExecuteTask.IsFaulted);
+        Assert.False(host.Services.GetRequiredService<IHostApplicationLifetime>().ApplicationStopping.IsCancellationRequested);
+        await host.StopAsync();
     }
 
     [Fact]
