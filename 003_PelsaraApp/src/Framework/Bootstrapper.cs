@@ -63,7 +63,7 @@ public class Bootstrapper : IBootstrapper
         container.RegisterInstance<IMessenger>(WeakReferenceMessenger.Default);
         container.RegisterSingleton(() => new ApplicationStateService(args));
 
-        container.Register(typeof(IViewModelAccessor<>), typeof(ViewModelAccessor<>), Lifestyle.Singleton);
+        container.Register(typeof(IViewModelAccessor<>), typeof(ViewModelAccessor<>));
 
         container.RegisterSingleton<ISystemInfoService, SystemInfoService>();
         container.RegisterSingleton<IPowerShellLauncherService, PowerShellLauncherService>();

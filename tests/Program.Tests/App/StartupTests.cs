@@ -6,6 +6,7 @@ using System.Threading;
 using System.Threading.Channels;
 using System.Threading.Tasks;
 using CommunityToolkit.Mvvm.Messaging;
+using Garrodex.MVVM;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Pelsara.App.Controllers;
@@ -13,6 +14,8 @@ using Pelsara.App.Framework;
 using Pelsara.App.Messages;
 using Pelsara.App.Properties;
 using Pelsara.App.Services;
+using Pelsara.App.ViewModels;
+using Pelsara.App.ViewModels.Pages.Apps;
 using SimpleInjector;
 using Xunit;
 
@@ -37,6 +40,9 @@ public class StartupTests
         Assert.Single(catlets.Catlets);
         Assert.Same(WeakReferenceMessenger.Default, container.GetInstance<IMessenger>());
         Assert.True(container.GetInstance<ApplicationStateService>().BackgroundMode);
+        // what MainWindow's constructor takes
+        Assert.IsType<MainViewModel>(container.GetInstance<IViewModelAccessor<MainViewModel>>().Current);
+        container.GetInstance<AppsViewModel>();
         Assert.NotEmpty(Directory.EnumerateFiles(Bootstrapper.LogFolder, "pelsara-app-*.log"));
     }
 
