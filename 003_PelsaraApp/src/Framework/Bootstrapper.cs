@@ -41,9 +41,6 @@ public class Bootstrapper : IBootstrapper
             {
                 services.AddSingleton(container);
                 services.AddMemoryCache();
-                // a failing background service must not stop the host and the other services
-                services.Configure<HostOptions>(options =>
-                    options.BackgroundServiceExceptionBehavior = BackgroundServiceExceptionBehavior.Ignore);
                 services.AddSimpleInjector(container, options =>
                 {
                     // ILogger<T>, and ILogger as a logger of its consumer's type

@@ -59,9 +59,14 @@ public class PelsaraClientsBackgroundWatcher : BackgroundService, IRecipient<Ins
         if(_inInstallation)
             return;
 
-        // Unlike the catlet watcher, errors here are not caught; a failure in the periodic loop
-        // ends ExecuteAsync.
-        await _configurationReaderService.RefreshClients(cancellationToken);
+        try
+        {
+            await _configurationReaderService.RefreshClients(cancellationToken);
+        }
+        catch (Exception ex)
+        {
+            _logger.LogDebug(ex, "Error in client background update");
+        }
     }
 
     public async void Receive(InstallationModeMessage message)

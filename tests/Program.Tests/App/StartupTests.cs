@@ -47,16 +47,23 @@ public class StartupTests
     }
 
     [Fact]
-    public async Task A_failing_clients_watcher_does_not_stop_the_host()
+    public async Task A_failed_clients_refresh_leaves_the_watcher_and_the_host_running()
     {
         using var host = new Bootstrapper().Bootstrap(false, ["--ZeroPipeName=zero-test-nobody-listens"]);
         var clientsWatcher = host.Services.GetServices<IHostedService>().OfType<PelsaraClientsBackgroundWatcher>().Single();
+        var reader = host.Services.GetRequiredService<Container>().GetInstance<IPelsaraConfigurationReaderService>();
 
         await host.StartAsync();
-        await clientsWatcher.ExecuteTask!.ContinueWith(_ => { }).WaitAsync(TimeSpan.FromSeconds(15));
+        // the watcher registers right before its first refresh; a refresh started after that fails after it
+        await Task.Run(async () =>
+        {
+            while (!WeakReferenceMessenger.Default.IsRegistered<InstallationModeMessage>(clientsWatcher))
+                await Task.Delay(10);
+        }).WaitAsync(TimeSpan.FromSeconds(15));
+        await Assert.ThrowsAnyAsync<Exception>(() => reader.RefreshClients(CancellationToken.None));
         await Task.Delay(500);
 
-        Assert.True(clientsWatcher.ExecuteTask.IsFaulted);
+        Assert.False(clientsWatcher.ExecuteTask!.IsCompleted);
         Assert.False(host.Services.GetRequiredService<IHostApplicationLifetime>().ApplicationStopping.IsCancellationRequested);
         await host.StopAsync();
     }
