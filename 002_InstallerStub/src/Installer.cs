@@ -59,7 +59,8 @@ public static class Installer
 
             // validate code signing certificate
             await logger.LogInformation("Validating certificate...");
-            await CertificateValidator.EnsureCertificateValid(certificatePath, logger);
+            if (!await CertificateValidator.EnsureCertificateValid(certificatePath, logger))
+                throw new InstallerException(InstallerComponent.Installer, ErrorCodes.CertificateNotTrusted, "The code signing certificate is revoked");
 
             // extract single package from the bundle
             await progressReporter.SetProgress(10);
