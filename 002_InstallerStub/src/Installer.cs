@@ -21,6 +21,7 @@ public static class Installer
     {
         // Starts empty so the catch blocks can still send telemetry if GetSystemInfo throws.
         System.Collections.Generic.IReadOnlyDictionary<string, string> systemInfo = new System.Collections.Generic.Dictionary<string, string>();
+        string? tempDirectory = null;
         try
         {
             await progressReporter.SetMessage("Preparing installation...");
@@ -44,7 +45,7 @@ public static class Installer
                 throw new InstallerException(InstallerComponent.Installer, ErrorCodes.NotElevated, "The installer is not running in elevated mode");
             }
 
-            var tempDirectory = PrepareTempDirectory();
+            tempDirectory = PrepareTempDirectory();
             await logger.LogInformation("Using temporary directory: " + tempDirectory);
 
             // extract code signing certificate
@@ -127,8 +128,6 @@ public static class Installer
                     await PartialProgressReporter.Create(progressReporter, 95));
             }
 
-            Directory.Delete(tempDirectory, true);
-            
             await progressReporter.SetProgress(100);
             await progressReporter.SetMessage("Installation completed.");
             await logger.LogInformation("Installation completed.");
@@ -171,6 +170,8 @@ public static class Installer
         finally
         {
             await progressReporter.SetProgress(100);
+            if (tempDirectory != null)
+                Directory.Delete(tempDirectory, true);
         }
     }
 

@@ -121,10 +121,9 @@ namespace InstallerStub
                         }
                         catch (System.Management.Automation.RemoteException ex)
                         {
-                            // A failure raised in the remote process is reported with one fixed
-                            // code; its HRESULTs are not parsed.
-                            throw new InstallerException(InstallerComponent.Msix, ErrorCodes.MsixPsRemoteException,
-                                ex.Message);
+                            // A failure raised in the remote process stops the pipeline; its text
+                            // is returned like the error stream's, so its HRESULTs are parsed.
+                            return ex.Message;
                         }
 
                         return ps.HadErrors
