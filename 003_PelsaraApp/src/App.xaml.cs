@@ -74,7 +74,7 @@ namespace Pelsara.App
                             {
                                 using var scope = ThreadScopedLifestyle.BeginScope(container);
 
-                                if (MainWindow == null) 
+                                if (MainWindow is not Pelsara.App.MainWindow) 
                                     MainWindow = Services.GetRequiredService<MainWindow>();
 
                                 if (MainWindow is not MainWindow mainWindow)
@@ -194,6 +194,7 @@ namespace Pelsara.App
             catch (Exception exception)
             {
                 Log.Logger.Fatal(exception, "Error during startup");
+                Shutdown(1);
             }
 
         }
@@ -219,14 +220,14 @@ namespace Pelsara.App
             });
         }
 
-        protected override async void OnExit(ExitEventArgs e)
+        protected override void OnExit(ExitEventArgs e)
         {
             try
             {
                 using (_host)
                 {
                     if (_host != null)
-                        await _host.StopAsync(TimeSpan.FromSeconds(5));
+                        _host.StopAsync(TimeSpan.FromSeconds(5)).GetAwaiter().GetResult();
                 }
 
                 base.OnExit(e);

@@ -114,9 +114,10 @@ public class PowerShellLauncherService : IPowerShellLauncherService
 
         // Set starting directory
         wtArgs.Add("-d");
-        // Quoted so working directories with spaces stay one argument; a path containing a quote
-        // would still split.
-        wtArgs.Add($"\"{workingDir}\"");
+        // Quoted so working directories with spaces stay one argument; a trailing backslash is
+        // doubled so it does not escape the closing quote. A path containing a quote would still
+        // split.
+        wtArgs.Add($"\"{workingDir}{(workingDir.EndsWith('\\') ? "\\" : "")}\"");
 
         // PowerShell command to run
         wtArgs.Add(powershellExe);

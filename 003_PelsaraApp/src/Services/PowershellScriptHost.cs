@@ -111,9 +111,7 @@ internal class PowershellScriptHost : IPowershellScriptHost
         {
             try
             {
-                // Stop is skipped once the script has reported errors.
-                if (powershell is { HadErrors: false })
-                    powershell.Stop();
+                powershell.Stop();
             }
             catch (Exception e)
             {

@@ -199,7 +199,7 @@ public class SystemInfoService : ISystemInfoService
         using var models = new ManagementObjectSearcher(
             @"SELECT Caption,OperatingSystemSKU FROM Win32_OperatingSystem");
 
-        var wmiVersion = models.Get();
+        using var wmiVersion = models.Get();
         foreach (var result in wmiVersion)
         {
             var caption = result["Caption"]?.ToString() ?? string.Empty;
@@ -361,7 +361,8 @@ public class SystemInfoService : ISystemInfoService
             using var computerModel = new ManagementObjectSearcher(
                 "SELECT * FROM Win32_ComputerSystem");
 
-            var hypervisorPresent = (bool?)computerModel.Get().Cast<ManagementObject>()
+            using var computers = computerModel.Get();
+            var hypervisorPresent = (bool?)computers.Cast<ManagementObject>()
                 .FirstOrDefault()?["HypervisorPresent"];
 
             _log.LogTrace("Hypervisor Present: {HypervisorPresent}",
@@ -382,7 +383,8 @@ public class SystemInfoService : ISystemInfoService
             using var processorModel = new ManagementObjectSearcher(
                 "SELECT * FROM Win32_Processor");
 
-            var processor = processorModel.Get().Cast<ManagementObject>()
+            using var processors = processorModel.Get();
+            var processor = processors.Cast<ManagementObject>()
                 .FirstOrDefault();
 
             var virtualizationSetting = (bool?)processor?["VirtualizationFirmwareEnabled"] ?? false;

@@ -37,6 +37,10 @@ public class PowerShellLauncherServiceTests
 
         Assert.Equal(Terminal, startInfo.FileName);
         Assert.Equal($"-w 0 new-tab -d \"{workingDirectory}\" {PowerShell7} -NoExit -File \"install.ps1\"", startInfo.Arguments);
+
+        // a drive root's backslash must not escape the closing quote
+        var rootStartInfo = await Launch(Terminal, PowerShell7, new PowerShellLaunchOptions { WorkingDirectory = @"C:\" });
+        Assert.Equal($@"-w 0 new-tab -d ""C:\\"" {PowerShell7}", rootStartInfo.Arguments);
     }
 
     [Fact]
